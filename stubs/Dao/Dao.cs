@@ -85,10 +85,7 @@ namespace Microsoft.Office.Interop.Access.Dao
 
         public void Execute(string query, object options)
         {
-            using (SqliteCommand command = Command(query))
-            {
-                command.ExecuteNonQuery();
-            }
+            Run(query);
         }
 
         public Relation CreateRelation(string name, string table, string foreignTable, RelationAttributeEnum attributes)

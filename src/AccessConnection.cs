@@ -255,17 +255,20 @@ namespace TORLATIX.Office
                 {
                     Marshal.ReleaseComObject(m_database);
                 }
-                // Cleared even if release throws, so a second Dispose will not release the same
-                // object twice.
-                m_database = null;
 
                 if (m_jetEngine != null)
                 {
                     Marshal.ReleaseComObject(m_jetEngine);
                 }
-                m_jetEngine = null;
             }
             catch (Exception e) {
+            }
+            finally
+            {
+                // Cleared even if release throws, so a second Dispose will not release the same
+                // object twice.
+                m_database = null;
+                m_jetEngine = null;
             }
         }
 

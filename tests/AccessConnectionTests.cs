@@ -34,6 +34,8 @@ namespace TORLATIX.Office.Tests
             Assert.Equal(path, connection.Database);
             connection.Close();
             Assert.Equal(ConnectionState.Closed, connection.State);
+            connection.Dispose();
+            Assert.Equal("", connection.Database);
         }
 
         [Fact]

@@ -59,9 +59,12 @@ namespace TORLATIX.Office
                     // one, so calling this on an existing database discards it.
                     CoreLib.DeleteFile(m_filePath);
 
-                    // A new engine is assigned here without releasing one held from an earlier
-                    // call; Dispose releases only the engine held last.
-                    m_jetEngine = new DBEngineClass();
+                    // The engine is reused when Open or an earlier call already made one, so
+                    // Dispose releases the only engine held.
+                    if (m_jetEngine == null)
+                    {
+                        m_jetEngine = new DBEngineClass();
+                    }
                     Database db;
 
                     // Only the exact string "ACC2007" selects the dbVersion120 format; any other
@@ -93,11 +96,15 @@ namespace TORLATIX.Office
         }
 
         /// <summary>
-        /// Opens an existing MDB database using the stored file path.
+        /// Opens an existing MDB database using the stored file path; throws AccessException when it
+        /// can't be opened.
         /// </summary>
         public void Open()
         {
-            Open("");
+            if (!Open(""))
+            {
+                throw new AccessException(Translation.Msg(CLASS_NAME, "MsgOpenFailed", "Could not open the database"));
+            }
         }
 
         /// <summary>
@@ -125,6 +132,8 @@ namespace TORLATIX.Office
                         m_jetEngine = new DBEngineClass();
                     }
 
+                    // A database opened by an earlier call is closed before it is replaced.
+                    Close();
                     m_database = m_jetEngine.OpenDatabase(m_filePath,
                         false, false, "");
                     return true;
@@ -162,7 +171,7 @@ namespace TORLATIX.Office
                         // FOREIGN KEY (CustId) REFERENCES Customers (Id)" gives arr[2]="Orders",
                         // arr[5]="FK_Cust", arr[8]="CustId", arr[10]="Customers", arr[11]="Id". A
                         // shorter statement throws IndexOutOfRange, caught below.
-                        string[] arr = temp.Split(' ');
+                        string[] arr = temp.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
                         // get the parts
                         string strRelation = arr[5].Trim();
@@ -209,8 +218,8 @@ namespace TORLATIX.Office
                 if ((option & 12) > 0) //error handling
                 {
                     // Every failure is reported with the same "Duplicate Key" message whatever the
-                    // real cause, and the original exception is not attached.
-                    throw new AccessException(Translation.Msg(CLASS_NAME, "MsgDuplicateKey", "Duplicate Key"));
+                    // real cause; the original exception is attached as the inner exception.
+                    throw new AccessException(Translation.Msg(CLASS_NAME, "MsgDuplicateKey", "Duplicate Key"), e);
                 }
             }
             return 0;

@@ -21,6 +21,14 @@ namespace TORLATIX.Office
         {
         }
 
+        /// <summary>Constructor with message and the exception that caused it</summary>
+        /// <param name="message">The message to incorporate in the exception</param>
+        /// <param name="innerException">The exception that caused this one</param>
+        public AccessException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+
         /// <summary>Provides the exception number</summary>
         public int Number
         {

@@ -57,6 +57,8 @@ namespace TORLATIX.Office.Tests
             AccessConnection unopened = new AccessConnection();
             Assert.Equal(0, unopened.ExecuteSQL(s_customers, 0));
             Assert.False(unopened.Open(""));
+            string missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".mdb");
+            Assert.Throws<AccessException>(() => new AccessConnection(missing).Open());
 
             string path;
             AccessConnection connection = NewDatabase(out path);
@@ -77,6 +79,7 @@ namespace TORLATIX.Office.Tests
             connection.ExecuteSQL(s_customers, 0);
             connection.ExecuteSQL(s_orders, 0);
             Assert.Equal(1, connection.ExecuteSQL(s_relation, 1));
+            Assert.Equal(1, connection.ExecuteSQL("\n " + s_relation.Replace("FK_Cust", "FK_Lead"), 1));
 
             Assert.Equal(0, connection.ExecuteSQL(s_relation, 1));
             Assert.Throws<AccessException>(() => connection.ExecuteSQL(s_relation, 5));
@@ -96,6 +99,8 @@ namespace TORLATIX.Office.Tests
                     Assert.Equal("Orders.CustId", row["ForeignTable"] + "." + row["ForeignField"]);
                     Assert.Equal("Customers.Id", row["TableName"] + "." + row["Field"]);
                     Assert.NotEqual(0L, (long)row["Attributes"] & 4096);
+                    Assert.True(row.Read());
+                    Assert.Equal("FK_Lead", row["Name"]);
                     Assert.False(row.Read());
                 }
             }

@@ -82,40 +82,47 @@ namespace TORLATIX.Office
             System.Data.DataTable tbl = new System.Data.DataTable();
             // Unlike the export methods, errors here are not caught; a missing file or sheet name
             // throws to the caller.
-            var wb = new ClosedXML.Excel.XLWorkbook(filePath);
-            var ws1 = wb.Worksheet(sheetName);
-            // The range spans from the first to the last used cell, so leading blank rows and
-            // columns are skipped, but an entirely empty sheet gives null cells.
-            var rngData = ws1.Range(ws1.FirstCellUsed(), ws1.LastCellUsed());
-            int colCount = rngData.ColumnCount();
-            int rowCount = rngData.RowCount();
-
-            tbl.Clear();
-
-            for (int i = 1; i <= colCount; i++)
+            using (var wb = new ClosedXML.Excel.XLWorkbook(filePath))
             {
-                ClosedXML.Excel.IXLCell currentCell = rngData.Cell(1, i);
-                // The first row of the range supplies column names; duplicate header texts make
-                // Columns.Add throw.
-                tbl.Columns.Add(currentCell.Value.ToString());
-            }
-
-            int rw = 0;
-            foreach (ClosedXML.Excel.IXLRangeRow rangeRow in rngData.Rows())
-            {
-                // Row 0 is the header already consumed above, so only later rows become data.
-                if (rw != 0)
+                var ws1 = wb.Worksheet(sheetName);
+                // An entirely empty sheet has no used cells and gives an empty table.
+                if (ws1.FirstCellUsed() == null)
                 {
-                    object[] cellInfo = new object[colCount];
-                    for (int j = 1; j <= colCount; j++)
-                    {
-                        // Cells are stored as objects because every column was added untyped, so
-                        // typed values are not converted.
-                        cellInfo[j - 1] = rangeRow.Cell(j).Value;
-                    }
-                    tbl.Rows.Add(cellInfo);
+                    return tbl;
                 }
-                rw++;
+                // The range spans from the first to the last used cell, so leading blank rows and
+                // columns are skipped.
+                var rngData = ws1.Range(ws1.FirstCellUsed(), ws1.LastCellUsed());
+                int colCount = rngData.ColumnCount();
+                int rowCount = rngData.RowCount();
+
+                tbl.Clear();
+
+                for (int i = 1; i <= colCount; i++)
+                {
+                    ClosedXML.Excel.IXLCell currentCell = rngData.Cell(1, i);
+                    // The first row of the range supplies column names; duplicate header texts make
+                    // Columns.Add throw.
+                    tbl.Columns.Add(currentCell.Value.ToString());
+                }
+
+                int rw = 0;
+                foreach (ClosedXML.Excel.IXLRangeRow rangeRow in rngData.Rows())
+                {
+                    // Row 0 is the header already consumed above, so only later rows become data.
+                    if (rw != 0)
+                    {
+                        object[] cellInfo = new object[colCount];
+                        for (int j = 1; j <= colCount; j++)
+                        {
+                            // Cells are stored as objects because every column was added untyped, so
+                            // typed values are not converted.
+                            cellInfo[j - 1] = rangeRow.Cell(j).Value;
+                        }
+                        tbl.Rows.Add(cellInfo);
+                    }
+                    rw++;
+                }
             }
             return tbl;
 

@@ -106,6 +106,8 @@ namespace TORLATIX.Office.UI
             res = SendMessage(this.Handle, EM_FORMATRANGE, wparam, lparam);
             // Freed right after the synchronous call, so the control keeps no reference to it.
             Marshal.FreeCoTaskMem(lparam); //free the block of memory allocated
+            // The same message with a null lParam frees the formatting data the control cached.
+            SendMessage(this.Handle, EM_FORMATRANGE, IntPtr.Zero, IntPtr.Zero);
 
             //release the device context
             e.Graphics.ReleaseHdc(hdc);

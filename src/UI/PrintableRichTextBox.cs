@@ -88,22 +88,18 @@ namespace TORLATIX.Office.UI
             fmtRange.rc = rectToPrint;      //Indicate the area on page to print
             fmtRange.rcPage = rectPage;     //Indicate size of page
 
-            IntPtr res = IntPtr.Zero;
-
-            IntPtr wparam = IntPtr.Zero;
             // A non-zero wParam makes the control render the text, not only measure it.
-            wparam = new IntPtr(1);
+            IntPtr wparam = new IntPtr(1);
 
             // allocate memory for the FORMATRANGE struct and
             // copy the contents of our struct to this memory
-            IntPtr lparam = IntPtr.Zero;
             // The struct is copied to unmanaged memory because the message takes a pointer; it
             // must be freed after SendMessage returns.
-            lparam = Marshal.AllocCoTaskMem(Marshal.SizeOf(fmtRange));
+            IntPtr lparam = Marshal.AllocCoTaskMem(Marshal.SizeOf(fmtRange));
             Marshal.StructureToPtr(fmtRange, lparam, false);
 
             // send the actual message
-            res = SendMessage(this.Handle, EM_FORMATRANGE, wparam, lparam);
+            IntPtr res = SendMessage(this.Handle, EM_FORMATRANGE, wparam, lparam);
             // Freed right after the synchronous call, so the control keeps no reference to it.
             Marshal.FreeCoTaskMem(lparam); //free the block of memory allocated
             // The same message with a null lParam frees the formatting data the control cached.
